@@ -32,10 +32,10 @@ namespace Obsavio.NetworkAccessClient.PSConsole
         /// <summary>
         /// Attribute to take input from powershell Cmdlet to indicate Admin Security requirements.
         /// </summary>
-        public CmdletPermissionAttribute(CmdletRequiresAdmin ra, CmdletRequiresMasterPassword rmp)
+        public CmdletPermissionAttribute(CmdletRequiresAdmin requiresAdmin, CmdletRequiresMasterPassword requiresMasterPassword)
         {
-            this.RequiresAdmin = ra;
-            this.RequiresMasterPassword = rmp;
+            this.RequiresAdmin = requiresAdmin;
+            this.RequiresMasterPassword = requiresMasterPassword;
         }
     }
 }

@@ -1,9 +1,10 @@
-namespace PSNacConsole
+namespace Obsavio.NetworkAccessClient.PSConsole
 {
 	public enum CmdletRequiresAdmin
 	{
 		Yes = 0,
-		No = 1
+		No = 1,
+		ContextBased = 2
 	}
 
 	public enum CmdletRequiresMasterPassword
