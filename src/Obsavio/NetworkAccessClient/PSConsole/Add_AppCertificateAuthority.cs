@@ -46,7 +46,6 @@ namespace Obsavio.NetworkAccessClient.PSConsole
 
         }
 
-        private SecureString _masterPassword = null;
 
         [Parameter(Position = 2, Mandatory = false)]
 
@@ -82,11 +81,11 @@ namespace Obsavio.NetworkAccessClient.PSConsole
             // authority.
             if (!File.Exists(_certificateFilePath)) { MainStyler.Instance.Error($"Could Not Validate Certificate {_certificateFilePath}, file not found"); return; }
 
-            System.Security.Cryptography.X509Certificates.X509Certificate2 CloudHostCert = new System.Security.Cryptography.X509Certificates.X509Certificate2();
-            // The SecureString is converted to a plain string because this X509Certificate2.Import
-            // overload takes a string password. Exportable marks any private key in the file as
-            // exportable.
-            CloudHostCert.Import(_certificateFilePath, CryptoTools.SecStringToString(_certificatePassword), System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable); //Will work for CA cert.
+            // The SecureString is converted to a plain string because the PKCS#12 loader takes a
+            // string password. Exportable marks any private key in the file as exportable.
+            System.Security.Cryptography.X509Certificates.X509Certificate2 CloudHostCert = System.Security.Cryptography.X509Certificates.X509Certificate2.GetCertContentType(_certificateFilePath) == System.Security.Cryptography.X509Certificates.X509ContentType.Pkcs12
+                ? System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadPkcs12FromFile(_certificateFilePath, CryptoTools.SecStringToString(_certificatePassword), System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable)
+                : System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadCertificateFromFile(_certificateFilePath); //Will work for CA cert.
 
             // A false result from UpdateCACert ends in a terminating error; only a true result
             // reaches CheckForDefaultCAPrompt.

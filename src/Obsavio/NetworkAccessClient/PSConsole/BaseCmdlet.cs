@@ -7,15 +7,20 @@
  * Once a password has been read, it stays in _masterPassword, so later calls do not prompt again.
  */
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Management.Automation;
+using System.Reflection;
 using System.Security;
 using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.Dialogs;
 using Obsavio.NetworkAccessClient.Common.Styling;
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.Config.Utils;
+using Prov = Obsavio.NetworkAccessClient.Common.Providers.PolicyServer.Prov;
 
 namespace Obsavio.NetworkAccessClient.PSConsole
 {
@@ -46,6 +51,8 @@ namespace Obsavio.NetworkAccessClient.PSConsole
             {
                 ThrowTerminatingError(new ErrorRecord(new Exception("[Internal Library Error] Security Helper Init Returned Fail"), "", ErrorCategory.InvalidArgument, null));
             }
+            if (GetType().GetMethod(nameof(ProcessRecord), BindingFlags.Instance | BindingFlags.NonPublic).DeclaringType == typeof(BaseCmdlet))
+                ExecuteCmdlet();
         }
 
         /// <summary>
@@ -118,6 +125,158 @@ namespace Obsavio.NetworkAccessClient.PSConsole
             }
             throw new NullReferenceException("Cmdlet Execution Permission(s) Denied");
         }
+        /// <summary>The keys under which NacConfiguration.CacheSettingsObject keeps a settings object.</summary>
+        protected const string master_password_protector = NacConfiguration.MasterPasswordProtector;
+        protected const string app_ca_skip_already_added_warning = "app_ca_skip_already_added_warning";
+
+        /// <summary>The master password of the gate, under the name the auth client cmdlets use.</summary>
+        protected SecureString m_MasterPassword => _masterPassword;
+
+        /// <summary>The stored policy servers.</summary>
+        protected Prov ps
+        {
+            get => NacConfiguration.CurrentSettings.ps;
+            set => NacConfiguration.CurrentSettings.ps = value;
+        }
+
+        /// <summary>The stored approved certificate authorities.</summary>
+        protected List<AppApprovedCertificateAuthority> cas => NacConfiguration.CurrentSettings.cas;
+
+        protected bool CheckNacIsRunning() => Globals.SvcConnection.IsRunning();
+
+        private static readonly Dictionary<int, string> ErrorNames = new Dictionary<int, string>
+        {
+            [0] = "The parameters do not form a valid set",
+            [10000] = "NAC_NOT_RUNNING",
+            [10002] = "BAD MASTER PASSWORD",
+            [10007] = "PS_COMM_ERROR",
+            [10008] = "NAC_OFFLINE or cannot save config to disk",
+            [10111] = "APPROVED_CA_ID_OR_ALL_REQUIRED",
+            [10112] = "APPROVED_CA_ID_AND_ALL",
+            [10113] = "APPROVED_CA_ID_INVALID",
+            [10114] = "APPROVED_CA_DELETE_ALL_ABORTED",
+            [10115] = "APPROVED_CA_DELETE_ABORTED",
+            [10501] = "PS_ADD_ALREADY_CA_WARN_ABORTED",
+            [10502] = "PS_DISCOVERY_FAILED",
+            [10503] = "PS_DOWNLOAD_FAILED",
+            [10511] = "PS_ID_OR_ALL_REQUIRED",
+            [10512] = "PS_ID_AND_ALL",
+            [10513] = "PS_ID_INVALID",
+            [10514] = "PS_DELETE_ALL_ABORTED",
+            [10515] = "PS_DELETE_ABORTED",
+            [10711] = "VPN_Connect_Error_CANNOT_START_VPN",
+            [10717] = "VPN_Connect_SUCCESS_REQUIRES_FIREWALL_UPDATE",
+            [10720] = "VPN_Connect_SUCCESS_REQUIRES_REBOOT_AFTER_FINISH",
+            [10721] = "VPN_Connect_SUCCESS_REQUIRES_NAC_UPGRADE_VERSION",
+            [10722] = "VPN_Connect_SUCCESS_REQUIRES_OS_UPGRADE_VERSION",
+        };
+
+        /// <summary>Writes a non-terminating error whose id is the code, with the message or the code's name.</summary>
+        protected void StandardErrorHandler(int code, string message = null)
+        {
+            WriteError(new ErrorRecord(new Exception(message ?? ErrorNames.GetValueOrDefault(code, $"Error {code}")), code.ToString(), ErrorCategory.NotSpecified, null));
+        }
+
+        /// <summary>Reports a PolicyServer.Add status other than RetCodeDOWNLOAD_OK.</summary>
+        protected void PolicyServerStandardErrorHandler(int status, string address)
+        {
+            int code = status switch
+            {
+                PolicyServer.RetCodeDISCOVERY_ALREADY_CA_WARNING => 10501,
+                PolicyServer.RetCodeDISCOVERY_FAILED => 10502,
+                _ => 10503
+            };
+            StandardErrorHandler(code, $"{ErrorNames[code]}: {address}");
+        }
+
+        protected bool GetForceAddPolicyServer() => ConsoleDialog.Confirm("The policy server's certificate is already an approved certificate authority. Add the policy server anyway?");
+        protected bool GetConfirmationDeleteAll() => ConsoleDialog.Confirm("Delete all policy servers?");
+        protected bool GetConfirmationDelete() => ConsoleDialog.Confirm("Delete the policy server?");
+        protected bool GetConfirmationDeleteAll_CA() => ConsoleDialog.Confirm("Delete all approved certificate authorities?");
+        protected bool GetConfirmationDelete_CA() => ConsoleDialog.Confirm("Delete the approved certificate authority?");
+
+        /// <summary>
+        /// Writes the value, each item of a collection on its own; with field names, only those
+        /// fields of each item.
+        /// </summary>
+        protected void WriteOutput(object value, params string[] fieldNames)
+        {
+            if (value is IEnumerable items && value is not string)
+            {
+                foreach (object item in items) WriteOutput(item, fieldNames);
+                return;
+            }
+            if (value == null) return;
+            if (fieldNames.Length == 0)
+            {
+                WriteObject(value);
+                return;
+            }
+            PSObject source = PSObject.AsPSObject(value), shown = new PSObject();
+            foreach (string name in fieldNames)
+                shown.Properties.Add(new PSNoteProperty(name, source.Properties[name]?.Value));
+            WriteObject(shown);
+        }
+
+        protected void Output(object value) => WriteOutput(value);
+        protected void OutputRaw(bool value) => WriteOutput(value);
+        public void WriteSimpleObject(object value) => WriteOutput(value);
+
+        /// <summary>
+        /// True when the manual connection has a description, a server, a signature hash and, for
+        /// user and password authentication, a user name; the connection is then handed to
+        /// NacConfiguration.VPN.
+        /// </summary>
+        protected bool IsValidConnectVPNManual_ParameterSet(string description, string serverAddress, VPNAuthType authType,
+            VPNTunnelMode tunnelMode, VPNKeyAgreementProtocol keyAgreementProtocol, VPNEncryptionAlgorithm encryptionAlgorithm,
+            VPNAuthenticationAlgorithm authenticationAlgorithm, string signatureHash, string userName,
+            SecureString userPassword, SecureString oneTimePassword, SecureString samlCookie)
+        {
+            if (string.IsNullOrEmpty(description) || string.IsNullOrEmpty(serverAddress) || string.IsNullOrEmpty(signatureHash)
+                || (authType == VPNAuthType.UserPassword && string.IsNullOrEmpty(userName)))
+                return false;
+            VPNProfile profile = new VPNProfile { Description = description, ServerAddress = serverAddress, AuthType = authType };
+            SetConnection(new VPNProfileContext { Profiles = { profile } }, userName, userPassword, oneTimePassword, samlCookie);
+            return true;
+        }
+
+        /// <summary>True when a profile with the ID is stored in the context.</summary>
+        protected bool IsValidConnectVPNProfile_ParameterSet(int profileID, VPNProfileContext context) =>
+            NAC.Config.VPNProfiles.GetList(context).Any(p => p.ID == profileID);
+
+        /// <summary>
+        /// Hands the profile to NacConfiguration.VPN for the connection, with the user name and
+        /// password cached for its server where none is given.
+        /// </summary>
+        protected void setMissingParametersFromCachedProfile(VPNType vpnType, int profileID, VPNProfileContext context,
+            string userName, SecureString userPassword, SecureString oneTimePassword, SecureString samlCookie)
+        {
+            VPNProfile profile = NAC.Config.VPNProfiles.GetProfile(profileID);
+            NacConfiguration.CurrentSettings.VPNCredentials.TryGetValue(profile.ServerAddress, out VPNCredential cached);
+            if (userPassword == null && cached?.UserPassword != null)
+                userPassword = gCore.Encryption.DecryptSecureString(cached.UserPassword.ToSecureString()).ToSecureString();
+            SetConnection(new VPNProfileContext { VPNId = context.VPNId, Profiles = { profile } }, userName ?? cached?.UserName, userPassword, oneTimePassword, samlCookie);
+        }
+
+        private static void SetConnection(VPNProfileContext context, string userName, SecureString userPassword, SecureString oneTimePassword, SecureString samlCookie)
+        {
+            VPNSettings vpn = NacConfiguration.VPN;
+            vpn.VPNProfileContext = context;
+            vpn.Username = userName;
+            vpn.UserPassword = userPassword;
+            vpn.OneTimePassword = oneTimePassword;
+            vpn.SAMLCookie = samlCookie;
+        }
+
+        /// <summary>False, with error 10203, when the certificate or licence file of the connection is missing.</summary>
+        protected bool VpnVerifyNoCertLicenseIssues()
+        {
+            string file = NacConfiguration.VPN.VPNProfileContext.Profiles.First().CertificateOrLicenseFilePath;
+            if (string.IsNullOrEmpty(file) || File.Exists(file)) return true;
+            StandardErrorHandler(10203, $"Authentication with the VPN failed. Certificate or licence file {file} not found.");
+            return false;
+        }
+
         private SecureString ReadMasterPassword()
         {
             SecureString x = new SecureString();

@@ -36,7 +36,6 @@ namespace Obsavio.NetworkAccessClient.PSConsole
             set { _outputFile = value; }
         }
 
-        private SecureString _masterPassword = null;
         [Parameter(Position = 2, Mandatory = false)]
         public SecureString MasterPassword
         {

@@ -31,7 +31,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
         /// This field hides BaseCmdlet._context; ExecuteCmdlet reads base._context explicitly, so
         /// what it compares and serializes is always the base context.
         /// </summary>
-        private VPNProfileContext _context = VPNProfileContext.Load(VPNWG.CloneTool.VPNIdentityClone(VPNIdentities.RemoteVPNWithDefaultServiceFromWorkDir));
+        private VPNProfileContext _context = VPNProfileContext.Load(CloneableTool.ObjectTools.CloneVPNIdentity(VPNIdentities.RemoteVPNWithDefaultServiceFromWorkDir));
         [Parameter(Position = 1, Mandatory = false)]
         public VPNProfileContext Context
         {

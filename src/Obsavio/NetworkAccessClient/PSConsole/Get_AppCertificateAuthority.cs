@@ -1,7 +1,7 @@
 /*
  * Declares the Get-AppCertificateAuthority cmdlet, which needs neither admin rights nor a master
  * password; its ExecuteCmdlet asks the SecurityConfig of the helper built by BaseCmdlet for the CA
- * certificate through GetCACert.
+ * certificates through GetCACert and writes them.
  */
 using System.Security;
 using System.Management.Automation;
@@ -17,7 +17,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
     {
         protected override void ExecuteCmdlet()
         {
-            _securityHelper.SecurityConfig.GetCACert();
+            WriteOutput(_securityHelper.SecurityConfig.GetCACert());
         }
     }
 }

@@ -7,6 +7,7 @@
 using System;
 using System.Security;
 using System.Management.Automation;
+using System.IO;
 using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.Styling;
 using Obsavio.NetworkAccessClient.Common.Config;
@@ -29,7 +30,6 @@ namespace Obsavio.NetworkAccessClient.PSConsole
 
         }
 
-        private SecureString _masterPassword = null;
 
         [Parameter(Position = 1, Mandatory = false)]
 
@@ -63,6 +63,8 @@ namespace Obsavio.NetworkAccessClient.PSConsole
 
         protected override void ExecuteCmdlet()
         {
+            // The inverse of Export-NACAppConfiguration: the settings the file holds replace the stored ones.
+            _securityHelper.ApplyAppConfig(File.ReadAllText(_inputFile));
         }
     }
 }

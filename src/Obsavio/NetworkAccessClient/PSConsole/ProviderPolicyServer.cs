@@ -83,7 +83,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
 
         protected sealed override void ProcessRecord()
         {
-            // do nothing, ProcessRecord handled in ExecuteCmdlet()
+            ExecuteCmdlet();
         }
 
         protected override void ExecuteCmdlet()
@@ -169,7 +169,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
 
         protected sealed override void ProcessRecord()
         {
-            // do nothing, ProcessRecord handled in ExecuteCmdlet()
+            ExecuteCmdlet();
         }
 
         protected override void ExecuteCmdlet()

@@ -31,12 +31,12 @@ namespace Obsavio.NetworkAccessClient.PSConsole
         public SecureString MasterPassword { get; set; }
 
         /// <summary>
-        /// This is sealed and empty so that no subclass can add per-record work beside
-        /// ExecuteCmdlet.
+        /// This is sealed so that no subclass can add per-record work beside ExecuteCmdlet, which
+        /// runs without the gate and makes its own checks.
         /// </summary>
         protected sealed override void ProcessRecord()
         {
-            // do nothing, ProcessRecord handled in ExecuteCmdlet()
+            ExecuteCmdlet();
         }
 
         protected override void ExecuteCmdlet()

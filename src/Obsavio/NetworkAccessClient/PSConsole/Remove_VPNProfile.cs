@@ -1,7 +1,10 @@
 /*
  * Declares the Remove-VPNProfile PowerShell cmdlet on BaseCmdlet, with five optional positional
- * parameters that select which stored profiles to target and whether credentials go too.
+ * parameters that select which stored profiles to target and whether credentials go too. It
+ * removes the profile given by -ID, or with -All every profile (of -Context when given); the
+ * master password is checked as Set-VPNProfile's is.
  */
+using System;
 using System.Collections.Generic;
 using System.Management.Automation;
 using System.Security;
@@ -35,10 +38,29 @@ namespace Obsavio.NetworkAccessClient.PSConsole
 
         protected sealed override void ProcessRecord()
         {
+            ExecuteCmdlet();
         }
 
         protected override void ExecuteCmdlet()
         {
+            if (!All.IsPresent && !ID.HasValue)
+            {
+                ThrowTerminatingError(new ErrorRecord(new ArgumentException("-ID or -All required!"), "", ErrorCategory.InvalidArgument, null));
+            }
+
+            VPNProfiles profiles = NAC.Config.VPNProfiles;
+            if (All.IsPresent)
+            {
+                // Every profile, or with -Context those of that context.
+                profiles.RemoveProfiles(Context == null ? profiles.BaseList : profiles.GetList(Context), DeleteCredentials, MasterPassword);
+            }
+            else
+            {
+                VPNProfile profile = profiles.GetProfile(ID.Value);
+                if (profile == null)
+                    ThrowTerminatingError(new ErrorRecord(new ArgumentException("no VPN profile with given ID"), "", ErrorCategory.InvalidArgument, null));
+                profiles.RemoveProfiles(new[] { profile }, DeleteCredentials, MasterPassword);
+            }
         }
     }
 }

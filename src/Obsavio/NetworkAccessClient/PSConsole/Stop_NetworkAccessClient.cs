@@ -20,7 +20,6 @@ namespace Obsavio.NetworkAccessClient.PSConsole
     [CmdletPermission(CmdletRequiresAdmin.Yes, CmdletRequiresMasterPassword.Yes)]
     public class Stop_NetworkAccessClient : BaseCmdlet
     {
-        private SecureString _masterPassword = null;
         [Parameter(Position = 0, Mandatory = false)]
         public SecureString MasterPassword
         {

@@ -1,7 +1,7 @@
 /*
  * Declares two PowerShell cmdlets on BaseCmdlet that switch the personal firewall on and off. Both
  * need admin rights, but only disabling needs the master password, as their permission attributes
- * state.
+ * state. Both go through the gate and then ask the client service to switch the firewall.
  */
 using Obsavio.NetworkAccessClient.Common.Helpers;
 using Obsavio.NetworkAccessClient.Common.IPC;
@@ -26,10 +26,15 @@ namespace Obsavio.NetworkAccessClient.PSConsole
         public SecureString MasterPassword { get; set; }
         protected sealed override void ProcessRecord()
         {
+            base.ProcessRecord();
+            ExecuteCmdlet();
         }
 
         protected override void ExecuteCmdlet()
         {
+            // -Force skips the confirmation, but not -WhatIf.
+            if (ShouldProcess("personal firewall", "Enable") && (Force || ShouldContinue("Enable the personal firewall?", "Enable-PersonalFirewall")))
+                NacClient.SetPersonalFirewall(true);
         }
     }
 
@@ -41,13 +46,16 @@ namespace Obsavio.NetworkAccessClient.PSConsole
     public class Disable_PersonalFirewall : BaseCmdlet
     {
         [Parameter(Position = 0, Mandatory = false)]
-        public SecureString MasterPassword { get; set; }
+        public SecureString MasterPassword { get => _masterPassword; set => _masterPassword = value; }
         protected sealed override void ProcessRecord()
         {
+            base.ProcessRecord();
+            ExecuteCmdlet();
         }
 
         protected override void ExecuteCmdlet()
         {
+            NacClient.SetPersonalFirewall(false);
         }
     }
 }
