@@ -16,6 +16,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         private static readonly Dictionary<string, object> _cache = new Dictionary<string, object>();
         private static ConfigurationSettings _current;
         private static DateTime _loadedStamp;
+        private static string _loadedFile;
 
         /// <summary>Every stored setting lives under this folder; OBSAVIO_NAC_CONFIG_DIR points it elsewhere.</summary>
         public static string StorageDir =>
@@ -29,11 +30,13 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         {
             get
             {
-                DateTime stamp = File.GetLastWriteTimeUtc(SettingsFile);
-                if (_current == null || stamp != _loadedStamp)
+                string file = SettingsFile;
+                DateTime stamp = File.GetLastWriteTimeUtc(file);
+                if (_current == null || stamp != _loadedStamp || file != _loadedFile)
                 {
-                    _current = File.Exists(SettingsFile) ? FromJson<ConfigurationSettings>(File.ReadAllText(SettingsFile)) : new ConfigurationSettings();
+                    _current = File.Exists(file) ? FromJson<ConfigurationSettings>(File.ReadAllText(file)) : new ConfigurationSettings();
                     _loadedStamp = stamp;
+                    _loadedFile = file;
                 }
                 return _current;
             }
