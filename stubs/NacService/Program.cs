@@ -104,6 +104,7 @@ static class Program
                 {
                     _vpn?.Dispose();
                     _vpn = null;
+                    _download = _upload = 0;
                     _state = "Disconnected";
                 }
                 return new JsonObject();

@@ -8,7 +8,7 @@ namespace Obsavio.NetworkAccessClient.Common.Styling.PowerShell
         /// <summary>Writes the error's message for the user and logs the whole record to Trace.</summary>
         public static ErrorRecord WriteAndLogError(this ErrorRecord record)
         {
-            MainStyler.Instance.Error($"{record.Exception.Message} ({record.FullyQualifiedErrorId})");
+            MainStyler.Instance.Error(record.Exception.Message);
             Trace.WriteLine(record.ToString());
             return record;
         }
