@@ -24,36 +24,34 @@ namespace Obsavio.NetworkAccessClient
             public static SecureString MasterPassword
             {
                 get => Settings.MasterPassword.ToSecureString();
-                set { Settings.MasterPassword = value.ToPlainText(); Save(); }
+                set { Settings.MasterPassword = value.ToPlainText(); NacConfiguration.SaveOrThrow(); }
             }
 
             public static VPNSettings VPNSettings
             {
                 get => Settings.VPN;
-                set { Settings.VPN = value; Save(); }
+                set { Settings.VPN = value; NacConfiguration.SaveOrThrow(); }
             }
 
             public static HealthAgentSettings HealthAgentSettings
             {
-                set { Settings.Agent = value; Save(); }
+                set { Settings.Agent = value; NacConfiguration.SaveOrThrow(); }
             }
 
             public static SecureString VPNServerPassword
             {
-                set { Settings.VPNServerPassword = value.ToPlainText(); Save(); }
+                set { Settings.VPNServerPassword = value.ToPlainText(); NacConfiguration.SaveOrThrow(); }
             }
 
             public static string Username
             {
-                set { Settings.Username = value; Save(); }
+                set { Settings.Username = value; NacConfiguration.SaveOrThrow(); }
             }
 
             public static SecureString Password
             {
-                set { Settings.Password = value.ToPlainText(); Save(); }
+                set { Settings.Password = value.ToPlainText(); NacConfiguration.SaveOrThrow(); }
             }
-
-            private static void Save() => NacConfiguration.SaveOrThrow();
         }
     }
 }

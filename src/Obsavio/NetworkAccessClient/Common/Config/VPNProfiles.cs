@@ -56,7 +56,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
             stored.RemoveAll(p => p.Context == VPNId);
             foreach (VPNProfile p in Profiles) p.Context = VPNId;
             stored.AddRange(Profiles);
-            VPNProfiles.Save();
+            NacConfiguration.SaveOrThrow();
         }
 
         public override string ToString() => VPNId?.ToString() ?? "None";
@@ -91,7 +91,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
                 PromptForUserAndPassword = promptForUserAndPassword
             };
             Stored.Add(profile);
-            Save();
+            NacConfiguration.SaveOrThrow();
             return profile;
         }
 
@@ -102,7 +102,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
             int index = Stored.FindIndex(p => p.ID == profile.ID);
             if (index < 0) throw new ArgumentException("no VPN profile with given ID");
             Stored[index] = profile;
-            Save();
+            NacConfiguration.SaveOrThrow();
         }
 
         /// <summary>Removes the profiles, and with deleteCredentials the credentials cached for their servers.</summary>
@@ -115,7 +115,7 @@ namespace Obsavio.NetworkAccessClient.Common.Config
                 if (deleteCredentials && profile.ServerAddress != null)
                     NacConfiguration.CurrentSettings.VPNCredentials.Remove(profile.ServerAddress);
             }
-            Save();
+            NacConfiguration.SaveOrThrow();
         }
 
         private static void CheckMasterPassword(SecureString masterPassword)
@@ -123,7 +123,5 @@ namespace Obsavio.NetworkAccessClient.Common.Config
             if (NacConfiguration.CacheSettingsObject(NacConfiguration.MasterPasswordProtector, false, masterPassword) != 0)
                 throw new UnauthorizedAccessException("The master password does not match the stored one");
         }
-
-        internal static void Save() => NacConfiguration.SaveOrThrow();
     }
 }
