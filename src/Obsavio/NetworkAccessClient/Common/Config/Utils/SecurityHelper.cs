@@ -72,20 +72,22 @@ namespace Obsavio.NetworkAccessClient.Common.Config.Utils
         /// <summary>The machine's settings, or with machine false the current user's, as JSON.</summary>
         public string ToStringAppConfig(bool machine)
         {
-            JsonObject all = JsonNode.Parse(NacConfiguration.ToJson(NacConfiguration.CurrentSettings)).AsObject();
+            JsonObject all = SettingsAsJson();
             foreach (string key in all.Select(p => p.Key).ToList())
                 if (UserSettings.Contains(key) == machine) all.Remove(key);
-            return all.ToJsonString(new System.Text.Json.JsonSerializerOptions { WriteIndented = true });
+            return NacConfiguration.ToJson(all);
         }
 
         /// <summary>The inverse of ToStringAppConfig: each setting the JSON holds replaces the stored one.</summary>
         public void ApplyAppConfig(string json)
         {
-            JsonObject current = JsonNode.Parse(NacConfiguration.ToJson(NacConfiguration.CurrentSettings)).AsObject();
+            JsonObject current = SettingsAsJson();
             foreach (var setting in JsonNode.Parse(json).AsObject())
                 current[setting.Key] = setting.Value?.DeepClone();
             NacConfiguration.Replace(NacConfiguration.FromJson<ConfigurationSettings>(current.ToJsonString()));
         }
+
+        private static JsonObject SettingsAsJson() => System.Text.Json.JsonSerializer.SerializeToNode(NacConfiguration.CurrentSettings).AsObject();
 
         /// <summary>When no default certificate authority is set, offers the newest approved one.</summary>
         public void CheckForDefaultCAPrompt()
