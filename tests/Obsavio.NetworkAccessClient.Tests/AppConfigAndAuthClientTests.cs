@@ -48,6 +48,9 @@ namespace Obsavio.NetworkAccessClient.Tests
             // written with another master password, the file cannot be read
             r = nac.Run("$s = New-Object Obsavio.NetworkAccessClient.Common.Config.AuthClientSettings\nSet-AuthClientSettings $s -MasterPassword $pw; Get-AuthClientSettings");
             Assert.Equal(new[] { "FailedToReadSettingsFile" }, r.Ids);
+            // written under the stored master password, it is read back under it
+            r = nac.Run("Set-MasterPassword -MasterPassword $pw\n$s = New-Object Obsavio.NetworkAccessClient.Common.Config.AuthClientSettings; $s.CompanyName = 'Acme 2'\nSet-AuthClientSettings $s -MasterPassword $pw; Get-AuthClientSettings");
+            Assert.Equal("Acme 2", r.Output.Single().Properties["CompanyName"].Value);
         }
 
         [Theory]

@@ -67,7 +67,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
                     if (SHSD.ServiceAllowPowershellControl(_securityHelper.SecurityConfig.SvcName))
                     {
                         SHSD.ResetPowershellServiceControlTimeout();
-                        WinServices2.ServiceHelperSetDacl.StartService(_securityHelper.SecurityConfig.SvcName);
+                        WinServices2.ServiceHelperSetDacl.StopService(_securityHelper.SecurityConfig.SvcName);
                     }
                     else
                     {

@@ -1,6 +1,6 @@
 /*
  * The settings file of the auth client (NACSettings): JSON, encrypted with AES-GCM under a key
- * derived from the master password it was written with.
+ * derived from the master password it was written with, or from the stored one when none is given.
  */
 using System;
 using System.IO;
@@ -53,8 +53,10 @@ namespace Obsavio.NetworkAccessClient.Common.Config
                 return NacConfiguration.FromJson<Config.AuthClientSettings>(Encoding.UTF8.GetString(plain));
             }
 
+            /// <summary>The key from the given password; with none given, from the stored master password (the empty one while none is stored).</summary>
             internal static byte[] Key(SecureString password, byte[] salt) =>
-                Rfc2898DeriveBytes.Pbkdf2(password.ToPlainText() ?? "", salt, 100_000, HashAlgorithmName.SHA256, 32);
+                Rfc2898DeriveBytes.Pbkdf2(password.ToPlainText() ?? (NacConfiguration.CurrentSettings.MasterPassword is string stored
+                    ? gCore.Encryption.DecryptSecureString(stored.ToSecureString()) : ""), salt, 100_000, HashAlgorithmName.SHA256, 32);
         }
     }
 

@@ -39,7 +39,7 @@ namespace Obsavio.NetworkAccessClient.Common.IPC
             public void ResetPowershellServiceControlTimeout() =>
                 SystemTools.Run("reg.exe", "add", @"HKLM\SYSTEM\CurrentControlSet\Control", "/v", "ServicesPipeTimeout", "/t", "REG_DWORD", "/d", "30000", "/f");
 
-            public static void StartService(string serviceName) => SystemTools.Run("sc.exe", "start", serviceName);
+            public static void StopService(string serviceName) => SystemTools.Run("sc.exe", "stop", serviceName);
         }
     }
 }
