@@ -13,7 +13,7 @@ namespace Obsavio.NetworkAccessClient.Tests
         {
             using Nac nac = new Nac();
             string file = Path.Combine(nac.Dir, "export.json"), user = System.Environment.UserName;
-            nac.Run($"Set-WindowsCredentials bob $pw; $null = Add-VPNProfile office $C Cert h\nExport-NACAppConfiguration -OutputFile {file} -MasterPassword $pw");
+            nac.Run($"Set-WindowsCredentials bob $pw; $null = Add-VPNProfile office $C Cert h -MasterPassword $pw\nExport-NACAppConfiguration -OutputFile {file} -MasterPassword $pw");
             Assert.Contains("\"Username\": \"bob\"", File.ReadAllText(Path.Combine(nac.Dir, $"user_{user}", "obsavio-nac.cfg")));
             Assert.Contains("office", File.ReadAllText(Path.Combine(nac.Dir, "obsavio-nac.cfg")));
             Assert.DoesNotContain("office", File.ReadAllText(file));

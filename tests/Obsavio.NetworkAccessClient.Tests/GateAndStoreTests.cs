@@ -24,6 +24,12 @@ namespace Obsavio.NetworkAccessClient.Tests
             nac.Run("Set-WindowsCredentials -Username bob -Password (ConvertTo-SecureString 'win-secret' -AsPlainText -Force)");
             Assert.Matches("\"VPNServerPassword\": \"[A-Za-z0-9+/\\\\u]{20,}", nac.Settings);
             Assert.DoesNotContain("server-secret", nac.Settings);
+            string stored = nac.Settings;
+            Nac.Result r = nac.Run("Set-VPNServerPassword -OldPassword $pw -NewPassword $pw");
+            Assert.Contains("The old password does not match the stored VPN server password", r.Messages);
+            Assert.Equal(stored, nac.Settings);
+            Assert.Empty(nac.Run("Set-VPNServerPassword -OldPassword (ConvertTo-SecureString 'server-secret' -AsPlainText -Force) -NewPassword $pw").Errors);
+            Assert.NotEqual(stored, nac.Settings);
             Assert.Contains("\"Username\": \"bob\"", nac.Settings);
             Assert.Contains("\"Password\": \"win-secret\"", nac.Settings);
         }

@@ -47,7 +47,7 @@ namespace Obsavio.NetworkAccessClient.Tests
             using Nac nac = new Nac();
             using VpnServer vpn = new VpnServer();
             nac.StartService();
-            Nac.Result r = nac.Run($"$null = Add-VPNProfile office $C UserPassword {vpn.Address}\nConnect-VPN -ProfileID 1 -ProfileContext $C -UserName bob -UserPassword $pw");
+            Nac.Result r = nac.Run($"$null = Add-VPNProfile office $C UserPassword {vpn.Address} -MasterPassword $pw\nConnect-VPN -ProfileID 1 -ProfileContext $C -UserName bob -UserPassword $pw");
             Assert.Empty(r.Errors);
             Assert.Equal("Connected 8 16", Status(nac));
             Assert.Equal(new[] { "10711" }, nac.Run("Connect-VPN -ProfileID 1 -ProfileContext $C").Ids);
@@ -65,7 +65,7 @@ namespace Obsavio.NetworkAccessClient.Tests
             using VpnServer vpn = new VpnServer();
             nac.StartService();
             string manual = $"Connect-VPN -ServerAddress {vpn.Address} -Description lab -TunnelMode Full -EncryptionAlgorithm AES256 -AuthenticationAlgorithm SHA256 -SignatureHash ab";
-            Nac.Result r = nac.Run($"{manual}\n{manual} -UserName carol");
+            Nac.Result r = nac.Run($"{manual}\nConnect-VPN {vpn.Address} lab UserPassword Full ECDH AES256 SHA256 carol -SignatureHash ab");
             Assert.Equal(new[] { "0" }, r.Ids);
             Assert.Equal("Connected 8 18", Status(nac));
         }
@@ -76,8 +76,8 @@ namespace Obsavio.NetworkAccessClient.Tests
             using Nac nac = new Nac();
             nac.StartService();
             int closed = Nac.FreePort();
-            Nac.Result r = nac.Run($"$null = Add-VPNProfile down $C UserPassword 127.0.0.1:{closed}\n" +
-                $"$null = Add-VPNProfile cert $C Cert 127.0.0.1:{closed} -CertificateOrLicenseFilePath {nac.Dir}/none.pfx\n" +
+            Nac.Result r = nac.Run($"$null = Add-VPNProfile down $C UserPassword 127.0.0.1:{closed} -MasterPassword $pw\n" +
+                $"$null = Add-VPNProfile cert $C Cert 127.0.0.1:{closed} -CertificateOrLicenseFilePath {nac.Dir}/none.pfx -MasterPassword $pw\n" +
                 "Connect-VPN -ProfileID 9 -ProfileContext $C; Connect-VPN -ProfileID 1 -ProfileContext $C; Connect-VPN -ProfileID 2 -ProfileContext $C");
             Assert.Equal(new[] { "0", "10713", "10203" }, r.Ids);
             Assert.Contains("Failed to connect to the VPN server. Server is not running.", r.Messages);

@@ -8,8 +8,8 @@ namespace Obsavio.NetworkAccessClient.Tests
     public class VPNProfileTests
     {
         private const string AddTwo =
-            "$null = Add-VPNProfile -Description office -Context $C -AuthType UserPassword -ServerAddress 127.0.0.1:4430\n" +
-            "$null = Add-VPNProfile -Description lab -Context ([Obsavio.NetworkAccessClient.Common.Config.VPNProfileContext]::None) -AuthType Cert -ServerAddress 127.0.0.1:4431\n";
+            "$null = Add-VPNProfile -Description office -Context $C -AuthType UserPassword -ServerAddress 127.0.0.1:4430 -MasterPassword $pw\n" +
+            "$null = Add-VPNProfile -Description lab -Context ([Obsavio.NetworkAccessClient.Common.Config.VPNProfileContext]::None) -AuthType Cert -ServerAddress 127.0.0.1:4431 -MasterPassword $pw\n";
 
         private static string[] Descriptions(Nac.Result r) => r.Output.Select(o => (string)o.Properties["Description"].Value).ToArray();
 
@@ -17,9 +17,9 @@ namespace Obsavio.NetworkAccessClient.Tests
         public void AddedProfilesAreFoundByIdAllAndContext()
         {
             using Nac nac = new Nac();
-            Nac.Result added = nac.Run("Add-VPNProfile office $C UserPassword 127.0.0.1:4430");
+            Nac.Result added = nac.Run("Add-VPNProfile office $C UserPassword 127.0.0.1:4430 -MasterPassword $pw");
             Assert.Equal(1, added.Output.Single().Properties["ID"].Value);
-            nac.Run("$null = Add-VPNProfile -Description lab -Context ([Obsavio.NetworkAccessClient.Common.Config.VPNProfileContext]::None) -AuthType Cert -ServerAddress 127.0.0.1:4431");
+            nac.Run("$null = Add-VPNProfile -Description lab -Context ([Obsavio.NetworkAccessClient.Common.Config.VPNProfileContext]::None) -AuthType Cert -ServerAddress 127.0.0.1:4431 -MasterPassword $pw");
             Assert.Equal(new[] { "lab" }, Descriptions(nac.Run("Get-VPNProfile -ID 2")));
             Assert.Equal(new[] { "office", "lab" }, Descriptions(nac.Run("Get-VPNProfile -All")));
             // a Context of None stands for Current
@@ -42,7 +42,8 @@ namespace Obsavio.NetworkAccessClient.Tests
                 "Add-VPNProfile -Description x -Context $C -AuthType Cert -ServerAddress h -MasterPassword $bad\n" +
                 "Get-VPNProfile -ID 1 | Set-VPNProfile -MasterPassword $bad\nRemove-VPNProfile -ID 1 -MasterPassword $bad\n" +
                 "(Get-VPNProfile -All).Count");
-            Assert.Equal(3, r.Errors.Count(e => e.Exception.Message.Contains("master password does not match")));
+            Assert.Equal(2, r.Errors.Count(e => e.Exception.Message.Contains("master password does not match")));
+            Assert.Contains("Security Helper Init Returned Fail", r.Messages);
             Assert.Equal(2, r.Output.Single().BaseObject);
         }
 
@@ -83,14 +84,15 @@ namespace Obsavio.NetworkAccessClient.Tests
         }
 
         [Fact]
-        public void ImportOfAnAdminOnlyContextIsRefusedToAnotherUser()
+        public void AddAndImportOfAnAdminOnlyContextAreRefusedToAnotherUser()
         {
             using Nac nac = new Nac();
             string file = Path.Combine(nac.Dir, "export.json");
-            nac.Run(AddTwo + $"Export-VPNProfile -OutputFile {file}\nRemove-VPNProfile -All");
             string admin = "([Obsavio.NetworkAccessClient.Common.Config.VPNProfileContext]::Load('LocalVPNWithCustomServiceFromSystemDir'))";
-            string screen = nac.RunTty($"Import-VPNProfile -InputFile {file} -Context {admin}", "\r", asNobody: true);
-            Assert.Contains("Adding VPN Profile failed with exception; Cmdlet Execution Permission(s) Denied", screen);
+            nac.Run(AddTwo + $"Export-VPNProfile -OutputFile {file}\nRemove-VPNProfile -All\n$null = Add-VPNProfile machine {admin} Cert h -MasterPassword $pw\n{admin}.Serialize('{file}.admin'); Remove-VPNProfile -All");
+            string screen = nac.RunTty($"Import-VPNProfile -InputFile {file} -Context {admin}\nImport-VPNProfile -InputFile {file}.admin -Context $C\n" +
+                $"Add-VPNProfile machine {admin} Cert h -MasterPassword $pw", "\r\r", asNobody: true);
+            Assert.Equal(3, screen.Split("Cmdlet Execution Permission(s) Denied").Length - 1);
             Assert.Empty(nac.Run("Get-VPNProfile -All").Output);
         }
     }

@@ -60,14 +60,17 @@ namespace Obsavio.NetworkAccessClient.PSConsole
         public SwitchParameter PromptForUserAndPassword { get; set; }
 
         [Parameter(Position = 9, Mandatory = false)]
-        public SecureString MasterPassword { get; set; }
+        public SecureString MasterPassword { get => base._masterPassword; set => base._masterPassword = value; }
 
         /// <summary>
         /// No parameter takes pipeline input, so a normal call runs this once and adds exactly one
-        /// profile.
+        /// profile. The base gate runs first; an admin-only VPN also needs admin rights.
         /// </summary>
         protected sealed override void ProcessRecord()
         {
+            base.ProcessRecord();
+            if (Context.ThisVPNIsAdminOnly())
+                CheckPermissions(CmdletRequiresAdmin.Yes, CmdletRequiresMasterPassword.Yes);
             // Run our command
             ExecuteCmdlet();
         }

@@ -52,7 +52,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
             }
             catch (Exception ex)
             {
-                MainStyler.Instance.Error($"Exporting NAC App Configuration Failed with exception; {ex.Message}");
+                WriteError(new ErrorRecord(new Exception($"Exporting NAC App Configuration Failed with exception; {ex.Message}", ex), "", ErrorCategory.WriteError, null));
             }
         }
 

@@ -2,8 +2,9 @@
  * Implements the Import-VPNProfile cmdlet, which reads a VPN profile context from -InputFile and
  * saves it. Its admin requirement is marked ContextBased, so ProcessRecord settles it at run time
  * from the -Context argument: an admin-only VPN needs admin rights and a master password, and any
- * other needs only the password. ExecuteCmdlet then deserializes the file and calls Save on the
- * result, first rebuilding the SecurityHelper when -MasterPassword is given.
+ * other needs only the password. ExecuteCmdlet then deserializes the file, checks the file's VPN
+ * the same way, and calls Save on the result, first rebuilding the SecurityHelper when
+ * -MasterPassword is given.
  */
 using System;
 using System.Security;
@@ -67,8 +68,10 @@ namespace Obsavio.NetworkAccessClient.PSConsole
         protected override void ExecuteCmdlet()
         {
             // The deserialized file replaces the -Context parameter value, so Save writes the
-            // profile read from the file.
+            // profile read from the file; an admin-only VPN in the file needs admin rights too.
             _context = VPNProfileContext.Deserialize(_inputFile);
+            if (_context.ThisVPNIsAdminOnly())
+                CheckPermissions(CmdletRequiresAdmin.Yes, CmdletRequiresMasterPassword.Yes);
             if (_securityOverride != null)
             {
                 // The new helper, built with the -MasterPassword value, replaces the one created

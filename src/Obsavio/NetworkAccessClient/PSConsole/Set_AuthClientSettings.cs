@@ -64,9 +64,9 @@ namespace Obsavio.NetworkAccessClient.PSConsole
                 NACIpcClientV2 nacIpcClientV2 = new NACIpcClientV2();
                 nacIpcClientV2.SendCommand(new NACMessage("Reload Configuration"));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                this.ThrowTerminatingError(new ErrorRecord(new Exception(FailureMessages.SettingsFileWriteFailure), FailureMessages.SettingsFileWriteFailure, ErrorCategory.FromStdErr, null));
+                this.ThrowTerminatingError(new ErrorRecord(new Exception(FailureMessages.SettingsFileWriteFailure, ex), FailureMessages.SettingsFileWriteFailure, ErrorCategory.WriteError, null));
             }
         }
     }

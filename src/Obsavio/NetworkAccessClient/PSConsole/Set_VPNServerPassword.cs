@@ -1,7 +1,8 @@
 /*
  * Encrypts the VPN server password for the current user and stores it. Each SecureString parameter
  * is turned into plain text and passed to gCore.Encryption with TypeOfEncyption.CurrentUser. The
- * encrypted new password, again a SecureString, is then written to NAC.Config.VPNServerPassword.
+ * encrypted new password, again a SecureString, is then written to NAC.Config.VPNServerPassword,
+ * once the old password matches the stored one.
  */
 using Obsavio.NetworkAccessClient.Common.Config;
 using Obsavio.NetworkAccessClient.Common.Helpers;
@@ -35,6 +36,11 @@ namespace Obsavio.NetworkAccessClient.PSConsole
             // These passwords were encrypted by PowerShell script and sent here plain text for plugin to save in an ecrypted manner
             _oldPassword = gCore.Encryption.EncryptStringToSecureString(OldPassword.ToPlainText(), TypeOfEncyption.CurrentUser);
             _newPassword = gCore.Encryption.EncryptStringToSecureString(NewPassword.ToPlainText(), TypeOfEncyption.CurrentUser);
+
+            // The old password must match the stored one; while none is stored, any passes.
+            string stored = NacConfiguration.CurrentSettings.VPNServerPassword;
+            if (stored != null && gCore.Encryption.DecryptSecureString(stored.ToSecureString()) != OldPassword.ToPlainText())
+                ThrowTerminatingError(new ErrorRecord(new System.Exception("The old password does not match the stored VPN server password"), "", ErrorCategory.InvalidArgument, null));
 
             NAC.Config.VPNServerPassword = _newPassword;
         }

@@ -55,9 +55,8 @@ namespace Obsavio.NetworkAccessClient.PSConsole
             MainStyler.Instance.Warning("Stopping Network Access Client Service");
             if (!_securityHelper.SecIsWindows)
             {
-                // On Linux, any failure of the service tool call is swallowed, so a failed stop
-                // produces no message at all.
-                try { SystemTools.LinuxServiceTool($"{_securityHelper.SecurityConfig.ClientName}", "stop"); } catch (Exception) { }
+                // On Linux, a failure of the service tool call is reported as on Windows.
+                try { SystemTools.LinuxServiceTool($"{_securityHelper.SecurityConfig.ClientName}", "stop"); } catch (Exception ex) { MainStyler.Instance.Error($"Failed with exception; {ex.Message}"); }
             }
             else
             {

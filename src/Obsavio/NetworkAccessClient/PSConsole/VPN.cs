@@ -36,19 +36,19 @@ namespace Obsavio.NetworkAccessClient.PSConsole
         public VPNProfileContext ProfileContext { get; set; }
 
         [Parameter(ParameterSetName = "Profile", Mandatory = false, Position = 2)]
-        [Parameter(ParameterSetName = "Manual", Mandatory = false, Position = 6)]
+        [Parameter(ParameterSetName = "Manual", Mandatory = false, Position = 7)]
         public string UserName { get; set; }
 
         [Parameter(ParameterSetName = "Profile", Mandatory = false, Position = 3)]
-        [Parameter(ParameterSetName = "Manual", Mandatory = false, Position = 7)]
+        [Parameter(ParameterSetName = "Manual", Mandatory = false, Position = 8)]
         public SecureString UserPassword { get; set; }
 
         [Parameter(ParameterSetName = "Profile", Mandatory = false, Position = 4)]
-        [Parameter(ParameterSetName = "Manual", Mandatory = false, Position = 8)]
+        [Parameter(ParameterSetName = "Manual", Mandatory = false, Position = 9)]
         public SecureString OneTimePassword { get; set; }
 
         [Parameter(ParameterSetName = "Profile", Mandatory = false, Position = 5)]
-        [Parameter(ParameterSetName = "Manual", Mandatory = false, Position = 9)]
+        [Parameter(ParameterSetName = "Manual", Mandatory = false, Position = 10)]
         public SecureString SAMLCookie { get; set; }
 
         [Parameter(ParameterSetName = "Profile", Mandatory = false, Position = 6)]
@@ -156,9 +156,9 @@ namespace Obsavio.NetworkAccessClient.PSConsole
                                             NacConfiguration.VPN.UserPassword,
                                             NacConfiguration.VPN.OneTimePassword,
                                             NacConfiguration.VPN.SAMLCookie,
-                                            NacConfiguration.VPN.Proxy.ProxyUsername,
-                                            NacConfiguration.VPN.Proxy.ProxyPassword,
-                                            NacConfiguration.VPN.WindowsPFXPassword
+                                            ProxyUserName ?? NacConfiguration.VPN.Proxy.ProxyUsername,
+                                            ProxyUserPassword ?? NacConfiguration.VPN.Proxy.ProxyPassword,
+                                            CertificateOrLicensePassword ?? NacConfiguration.VPN.WindowsPFXPassword
                                         );
 
             // when main task finishes, write message
