@@ -17,6 +17,8 @@ namespace Obsavio.NetworkAccessClient.Tests
         {
             private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
             public readonly StringBuilder Received = new StringBuilder();
+            /// <summary>Kept, so that no connection is closed when the collector finalizes its socket.</summary>
+            private readonly System.Collections.Generic.List<TcpClient> _clients = new System.Collections.Generic.List<TcpClient>();
             public VpnServer()
             {
                 _listener.Start();
@@ -25,6 +27,7 @@ namespace Obsavio.NetworkAccessClient.Tests
                     while (true)
                     {
                         TcpClient client = await _listener.AcceptTcpClientAsync();
+                        lock (_clients) _clients.Add(client);
                         lock (Received) Received.Append(new StreamReader(client.GetStream()).ReadLine() + "\n");
                         await client.GetStream().WriteAsync(Encoding.ASCII.GetBytes("welcome\n"));
                     }
