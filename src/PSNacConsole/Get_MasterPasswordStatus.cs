@@ -21,6 +21,7 @@ namespace PSNacConsole
             {
                 WriteVerbose("master password is set!");
             }
+            WriteObject(!string.IsNullOrEmpty(SCCMManager.Instance.MasterPasswordHash));
         }       
     }
 }

@@ -32,7 +32,7 @@ namespace PSNacConsole
                 return;
             }
 
-			if (!SCCMManager.Instance.IsMasterPasswordValid(Password))
+			if (SCCMManager.Instance.IsMasterPasswordValid(Password))
             {
                 SCCMManager.Instance.MasterPasswordHash = SCCMManager.Instance.HashMasterPassword(Password);
                 return;
