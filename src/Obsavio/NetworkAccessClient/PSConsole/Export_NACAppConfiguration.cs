@@ -9,7 +9,6 @@ using System.Security;
 using System.Management.Automation;
 using System.IO;
 using Obsavio.NetworkAccessClient.Common.Helpers;
-using Obsavio.NetworkAccessClient.Common.Styling;
 using Obsavio.NetworkAccessClient.Common.Config;
 
 

@@ -38,8 +38,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
             _newPassword = gCore.Encryption.EncryptStringToSecureString(NewPassword.ToPlainText(), TypeOfEncyption.CurrentUser);
 
             // The old password must match the stored one; while none is stored, any passes.
-            string stored = NacConfiguration.CurrentSettings.VPNServerPassword;
-            if (stored != null && gCore.Encryption.DecryptSecureString(stored.ToSecureString()) != OldPassword.ToPlainText())
+            if (!NacConfiguration.MatchesStored(NacConfiguration.CurrentSettings.VPNServerPassword, OldPassword))
                 ThrowTerminatingError(new ErrorRecord(new System.Exception("The old password does not match the stored VPN server password"), "", ErrorCategory.InvalidArgument, null));
 
             NAC.Config.VPNServerPassword = _newPassword;

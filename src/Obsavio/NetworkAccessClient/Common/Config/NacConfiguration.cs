@@ -96,11 +96,11 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         }
 
         /// <summary>True when no master password is stored, or when the given one matches it.</summary>
-        public static bool CheckMasterPassword(SecureString given)
-        {
-            string stored = CurrentSettings.MasterPassword;
-            return stored == null || gCore.Encryption.DecryptSecureString(stored.ToSecureString()) == (given.ToPlainText() ?? "");
-        }
+        public static bool CheckMasterPassword(SecureString given) => MatchesStored(CurrentSettings.MasterPassword, given);
+
+        /// <summary>True when nothing is stored, or when the given secret matches the stored (encrypted) one.</summary>
+        public static bool MatchesStored(string stored, SecureString given) =>
+            stored == null || gCore.Encryption.DecryptSecureString(stored.ToSecureString()) == (given.ToPlainText() ?? "");
 
         /// <summary>
         /// 0 when a policy server answers the test page (AdminLogin, the only test: its admin
