@@ -58,6 +58,8 @@ namespace Obsavio.NetworkAccessClient.Tests
             Assert.Equal("Disconnected 0 0", Status(nac));
             // the user name cached on the first connection fills the missing one
             Assert.Empty(nac.Run("Connect-VPN -ProfileID 1 -ProfileContext $C").Errors);
+            // the server records the line on its own task, which may still be reading it
+            System.Threading.SpinWait.SpinUntil(() => { lock (vpn.Received) return vpn.Received.ToString().Split('\n').Length > 2; }, 5000);
             Assert.Equal("OBSAVIO-VPN bob\nOBSAVIO-VPN bob\n", vpn.Received.ToString());
         }
 
