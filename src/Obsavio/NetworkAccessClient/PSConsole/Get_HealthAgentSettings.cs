@@ -20,13 +20,9 @@ namespace Obsavio.NetworkAccessClient.PSConsole
                 return;
             }
 
-            DynamicDataManager.DynamicDB ddb = new DynamicDataManager.DynamicDB();
-            DynamicDataManager.ConfigDB cddb = new DynamicDataManager.ConfigDB(ddb);
-
-            ConfigurationSettings curConfig = NacConfiguration.CurrentSettings;
             // Only the check interval in seconds and the two bandwidth report intervals in minutes
             // are written, and all other Agent fields are left out.
-            WriteOutput(curConfig.Agent, "health_agent_check_interval_sec", "online_session_bandwidth_report_interval_min", "offline_session_bandwidth_report_interval_min");
+            WriteOutput(NacConfiguration.CurrentSettings.Agent, "health_agent_check_interval_sec", "online_session_bandwidth_report_interval_min", "offline_session_bandwidth_report_interval_min");
         }
     }
 }

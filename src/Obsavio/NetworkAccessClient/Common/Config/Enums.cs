@@ -41,14 +41,4 @@ namespace Obsavio.NetworkAccessClient.Common.Config
         /// <summary>The error code for the last refusal of CanConnectVPN.</summary>
         public static int GetPSConsoleErrorCode() => _refusal;
     }
-
-    public static class DynamicDataManager
-    {
-        public class DynamicDB { }
-
-        public class ConfigDB
-        {
-            public ConfigDB(DynamicDB db) { }
-        }
-    }
 }
