@@ -117,7 +117,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
                                                     _certificateStoreLocation, _certificateStoreName, _certificateThumbprint, _promptForUserAndPassword, _masterPassword);
 
             // Send output
-            Output(newProfile);
+            WriteOutput(newProfile);
         }
     }
 }

@@ -129,9 +129,6 @@ namespace Obsavio.NetworkAccessClient.PSConsole
         protected const string master_password_protector = NacConfiguration.MasterPasswordProtector;
         protected const string app_ca_skip_already_added_warning = "app_ca_skip_already_added_warning";
 
-        /// <summary>The master password of the gate, under the name the auth client cmdlets use.</summary>
-        protected SecureString m_MasterPassword => _masterPassword;
-
         /// <summary>The stored policy servers.</summary>
         protected Prov ps
         {
@@ -217,10 +214,6 @@ namespace Obsavio.NetworkAccessClient.PSConsole
                 shown.Properties.Add(new PSNoteProperty(name, source.Properties[name]?.Value));
             WriteObject(shown);
         }
-
-        protected void Output(object value) => WriteOutput(value);
-        protected void OutputRaw(bool value) => WriteOutput(value);
-        public void WriteSimpleObject(object value) => WriteOutput(value);
 
         /// <summary>
         /// True when the manual connection has a description, a server, a signature hash and, for

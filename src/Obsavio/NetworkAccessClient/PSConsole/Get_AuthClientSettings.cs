@@ -16,8 +16,8 @@ namespace Obsavio.NetworkAccessClient.PSConsole
             AuthClientSettings settings;
             try
             {
-                settings = AuthClient.AuthClientSettings.GetFromFile(AuthClient.GetSettingsFile(), m_MasterPassword);
-                this.WriteSimpleObject(settings);
+                settings = AuthClient.AuthClientSettings.GetFromFile(AuthClient.GetSettingsFile(), _masterPassword);
+                this.WriteOutput(settings);
             }
             catch (Exception ex)
             {

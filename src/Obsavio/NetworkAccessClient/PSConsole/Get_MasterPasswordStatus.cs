@@ -1,6 +1,6 @@
 /*
  * Reports only whether a master password is stored, never the password itself. It writes true when
- * NAC.Config.MasterPassword is non-null and false when it is null, and it uses OutputRaw to send
+ * NAC.Config.MasterPassword is non-null and false when it is null, and it uses WriteOutput to send
  * the bare boolean.
  */
 using Obsavio.NetworkAccessClient.Common;
@@ -20,7 +20,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
         protected override void ExecuteCmdlet() 
         {
             // Send the output of whether master password is set or not
-            OutputRaw(NAC.Config.MasterPassword != null ? true : false);
+            WriteOutput(NAC.Config.MasterPassword != null);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
         protected override void ExecuteCmdlet()
         {
             var version = new System.Version(CalvaToPaths.GetClientVersionInfo());
-            this.WriteSimpleObject(version);
+            this.WriteOutput(version);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
                 // Get specific ID
                 VPNProfile profile = profiles.GetProfile(ID.Value);
 
-                Output(profile);
+                WriteOutput(profile);
             }
             else
             {
@@ -47,7 +47,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
                 if (All.IsPresent )
                 {
                     // BaseList is output directly, so no context filter is applied.
-                    Output(profiles.BaseList); 
+                    WriteOutput(profiles.BaseList); 
                 }
                 else
                 {
@@ -59,7 +59,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
                         Context = VPNProfileContext.Current;
                     }
 
-                    Output(profiles.GetList(Context));
+                    WriteOutput(profiles.GetList(Context));
                 }
             }
         }

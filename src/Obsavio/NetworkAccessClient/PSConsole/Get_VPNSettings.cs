@@ -1,5 +1,5 @@
 /*
- * Reads the current VPN settings object from NAC.Config and writes it out through Output; it takes
+ * Reads the current VPN settings object from NAC.Config and writes it out through WriteOutput; it takes
  * no parameters and needs neither admin rights nor the master password.
  */
 using Obsavio.NetworkAccessClient.Common.Config;
@@ -18,7 +18,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
         protected override void ExecuteCmdlet() 
         {
             // Get settings and send output
-            Output(NAC.Config.VPNSettings);
+            WriteOutput(NAC.Config.VPNSettings);
         }
     }
 }

@@ -60,7 +60,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
         {
             try
             {
-                this.m_Settings.WriteToFile(SettingsFileUtils.GetSettingsFile("NACSettings"), m_MasterPassword,m_NewMasterPassword);
+                this.m_Settings.WriteToFile(SettingsFileUtils.GetSettingsFile("NACSettings"), _masterPassword,m_NewMasterPassword);
                 NACIpcClientV2 nacIpcClientV2 = new NACIpcClientV2();
                 nacIpcClientV2.SendCommand(new NACMessage("Reload Configuration"));
             }
