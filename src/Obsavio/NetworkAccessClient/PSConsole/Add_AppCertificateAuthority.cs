@@ -83,13 +83,13 @@ namespace Obsavio.NetworkAccessClient.PSConsole
 
             // The SecureString is converted to a plain string because the PKCS#12 loader takes a
             // string password. Exportable marks any private key in the file as exportable.
-            System.Security.Cryptography.X509Certificates.X509Certificate2 CloudHostCert = System.Security.Cryptography.X509Certificates.X509Certificate2.GetCertContentType(_certificateFilePath) == System.Security.Cryptography.X509Certificates.X509ContentType.Pkcs12
+            System.Security.Cryptography.X509Certificates.X509Certificate2 certificate = System.Security.Cryptography.X509Certificates.X509Certificate2.GetCertContentType(_certificateFilePath) == System.Security.Cryptography.X509Certificates.X509ContentType.Pkcs12
                 ? System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadPkcs12FromFile(_certificateFilePath, CryptoTools.SecStringToString(_certificatePassword), System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable)
                 : System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadCertificateFromFile(_certificateFilePath); //Will work for CA cert.
 
             // A false result from UpdateCACert ends in a terminating error; only a true result
             // reaches CheckForDefaultCAPrompt.
-            bool result = _securityHelper.SecurityConfig.UpdateCACert(CloudHostCert);
+            bool result = _securityHelper.SecurityConfig.UpdateCACert(certificate);
             if (result)
                 _securityHelper.CheckForDefaultCAPrompt();
             else

@@ -272,7 +272,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
 
         private SecureString ReadMasterPassword()
         {
-            SecureString x = new SecureString();
+            SecureString password = new SecureString();
             System.ConsoleKeyInfo key;
             do
             {
@@ -281,7 +281,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
                 key = System.Console.ReadKey(true);
                 if (key.Key != ConsoleKey.Backspace && key.Key != ConsoleKey.Enter)
                 {
-                    x.AppendChar(key.KeyChar);
+                    password.AppendChar(key.KeyChar);
                     System.Console.Write("*");
                 }
                 else
@@ -289,15 +289,15 @@ namespace Obsavio.NetworkAccessClient.PSConsole
                     // Backspace on an empty buffer is ignored. Otherwise it drops the last
                     // character and erases the last asterisk by writing a backspace, a space, then
                     // another backspace.
-                    if (key.Key == ConsoleKey.Backspace && x.Length > 0)
+                    if (key.Key == ConsoleKey.Backspace && password.Length > 0)
                     {
-                        x.RemoveAt(x.Length - 1);
+                        password.RemoveAt(password.Length - 1);
                         System.Console.Write("\b \b");
                     }
                 }
             }
             while (key.Key != ConsoleKey.Enter);
-            return x;
+            return password;
         }
         private void ClearConsole()
         {
@@ -312,11 +312,11 @@ namespace Obsavio.NetworkAccessClient.PSConsole
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class CmdletOSNotSupportedAttribute : Attribute
     {
-        private OSType _notAvaliableOn;
+        private OSType _notSupportedOn;
         public OSType IsNotSupportedOn
         {
-            get { return _notAvaliableOn; }
-            set { _notAvaliableOn = value; }
+            get { return _notSupportedOn; }
+            set { _notSupportedOn = value; }
         }
 
         /// <summary>
@@ -324,9 +324,9 @@ namespace Obsavio.NetworkAccessClient.PSConsole
         /// This will throw a terminating Cmdlet Exception before executing the Cmdlets ExecuteCmdlet() method.
         /// You can also call CheckOSSupport() in the ExecuteCmdlet() to provide this feature.
         /// </summary>
-        public CmdletOSNotSupportedAttribute(OSType nots)
+        public CmdletOSNotSupportedAttribute(OSType notSupportedOn)
         {
-            this.IsNotSupportedOn = nots;
+            this.IsNotSupportedOn = notSupportedOn;
         }
     }
 }

@@ -19,12 +19,12 @@ namespace Obsavio.NetworkAccessClient.PSConsole
     
     public class Export_NACAppConfiguration : BaseCmdlet
     {
-        private SwitchParameter __IncludeUserSettings = false;
+        private SwitchParameter _includeUserSettings = false;
         [Parameter(Position = 0, Mandatory = false)]
         public SwitchParameter IncludeUserSettings
         {
-            get { return __IncludeUserSettings; }
-            set { __IncludeUserSettings = value; }
+            get { return _includeUserSettings; }
+            set { _includeUserSettings = value; }
         }
         
         private string _outputFile = null;
@@ -68,7 +68,7 @@ namespace Obsavio.NetworkAccessClient.PSConsole
             // The -IncludeUserSettings switch is passed as the same flag that is true for the
             // machine file and false for the user file above. Without the switch, the output is
             // therefore built the same way as the user file.
-            Json.CreateJsonFile(_outputFile, _securityHelper.ToStringAppConfig(__IncludeUserSettings.ToBool()), false);
+            Json.CreateJsonFile(_outputFile, _securityHelper.ToStringAppConfig(_includeUserSettings.ToBool()), false);
 
         }
     }

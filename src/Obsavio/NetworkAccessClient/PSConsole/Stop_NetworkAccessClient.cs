@@ -62,10 +62,10 @@ namespace Obsavio.NetworkAccessClient.PSConsole
             {
                 try
                 {
-                    WinServices2.ServiceHelperSetDacl SHSD = new WinServices2.ServiceHelperSetDacl();
-                    if (SHSD.ServiceAllowPowershellControl(_securityHelper.SecurityConfig.SvcName))
+                    WinServices2.ServiceHelperSetDacl serviceHelper = new WinServices2.ServiceHelperSetDacl();
+                    if (serviceHelper.ServiceAllowPowershellControl(_securityHelper.SecurityConfig.SvcName))
                     {
-                        SHSD.ResetPowershellServiceControlTimeout();
+                        serviceHelper.ResetPowershellServiceControlTimeout();
                         WinServices2.ServiceHelperSetDacl.StopService(_securityHelper.SecurityConfig.SvcName);
                     }
                     else
